@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class TargetSight : MonoBehaviour
+{
+    [SerializeField]
+    private Transform NE;
+    [SerializeField]
+    private Transform NW;
+    [SerializeField]
+    private Transform SE;
+    [SerializeField]
+    private Transform SW;
+
+    public GameObject Target;
+    private long Count;
+    // Start is called before the first frame update
+    void Start()
+    {
+        Debug.Log(NE.localPosition);
+    }
+    
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+    /// <summary>
+    /// Scales the target's local position onto the plane z = 10 and tests it against the SW..NE
+    /// rectangle. For example, (2, 1, 20) becomes (1, 0.5, 10).
+    /// </summary>
+    bool CheckRockable(GameObject g)
+    {
+        var b = transform.InverseTransformPoint(g.transform.position);
+        Vector3 a = b * (10.0F / b.z);
+        if(a.x > SW.localPosition.x && a.y > SW.localPosition.y && a.x < NE.localPosition.x && a.y < NE.localPosition.y)
+        {
+            return true;
+        }
+        return false;
+    }
+}

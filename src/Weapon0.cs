@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+[CreateAssetMenuAttribute(menuName = "Weapon")]
+public class Weapon0 : ScriptableObject
+{
+    public string Name;
+    public int Weight;
+    public int Damage;
+    public int Magagine;
+    /// <summary>
+    /// Seconds, used both as the reload wait and the cooldown.
+    /// </summary>
+    public int Relord;
+    public int range;
+    public int Speed;
+    /// <summary>
+    /// Volleys per second.
+    /// </summary>
+    public float cycle;
+}
