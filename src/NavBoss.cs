@@ -3,6 +3,18 @@ using UnityEngine;
 using UnityEngine.AI;
 
 /// <summary>
+/// Order must match the stateList.Add order in Initialize, since the enum's integer value indexes
+/// that list.
+/// </summary>
+public enum NavBossState
+{
+    PURSUIT,
+    SHOT,
+    ESCAPE,
+    DSTROY
+}
+
+/// <summary>
 /// Boss enemy that pursues, stands and shoots, or flees depending on the squared distance to the
 /// player, and is removed once HP drops below zero.
 /// </summary>

@@ -146,6 +146,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
         // The object returned by Manager is repositioned and pushed; its old velocity is not reset
         // here.
         GameObject obj = Manager.getTankBullet();
+        obj.SetActive(true);
         obj.transform.position = muzzle.transform.position;
         obj.transform.LookAt(player);
         obj.transform.Rotate(90, 0, 0);

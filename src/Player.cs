@@ -111,8 +111,8 @@ public class Player : MonoBehaviour
 
 		Right = ArmInstantiate(true);
 		Left = ArmInstantiate(false);
-		// Legs and both arms take their prefab index from row 0 of ModelID, so part IDs 0-9 fold
-		// onto prefabs 0-4.
+		// Legs take their prefab index from row 0 of ModelID, so part IDs 0-9 fold onto prefabs
+		// 0-4; both arms take theirs from row 1, as the Assembly screen's weapon models do.
 		Leg = Instantiate(LegPrefab[ModelID[0][Assemble.ID[2]]], transform);
 		Leg.SetActive(true);
 		Inter = Leg.GetComponent<LegInterface>();
@@ -183,7 +183,7 @@ public class Player : MonoBehaviour
 		{
 			index = 1;
 		}
-		var Arm = Instantiate(WeaponPrefab[ModelID[0][Assemble.ID[index]]], transform, false);
+		var Arm = Instantiate(WeaponPrefab[ModelID[1][Assemble.ID[index]]], transform, false);
 		if (!(right))
 		{
 			// The left arm is the right prefab mirrored by negating its x scale and its x

@@ -2,6 +2,17 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
+/// Order must match the stateList.Add order in Initialize, since the enum's integer value indexes
+/// that list.
+/// </summary>
+public enum TankState
+{
+    PURSUIT,
+    SHOT,
+    ESCAPE
+}
+
+/// <summary>
 /// Tank enemy that moves by shifting its transform directly. It pursues, fires a missile every 3
 /// seconds, or backs away, based on squared distance to the player.
 /// </summary>

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface LegInterface
+{
+    void Setparameter(Player player);
+    void Walk(Vector2 input);
+}
