@@ -286,6 +286,8 @@ namespace UnityEngine
         // Every object of the scene goes; statics and assets stay.
         internal static void Clear()
         {
+            foreach (var go in objects.ToArray())
+                if (go.transform.parent == null) Deactivate(go);
             foreach (var go in objects.ToArray()) MarkDestroyed(go);
             objects.Clear();
             destroyQueue.Clear();
