@@ -57,6 +57,21 @@ static class Play
 
     public static GameObject Nearest(Vector3 from) => Enemies.OrderBy(e => (e.transform.position - from).sqrMagnitude).First();
 
+    public static GunWeapon LockOn()
+    {
+        var gun = Get<GameObject>(Player, "Right").GetComponent<GunWeapon>();
+        for (int i = 0; i < 40 && !gun.HasEnemy; i++) Seconds(0.25f);
+        return gun;
+    }
+
+    public static GameObject BossAfterTheLastTank()
+    {
+        Stage(1);
+        foreach (var tank in Enemies) tank.GetComponent<NavTank1>().takeDamage(1001);
+        Run("frames 1");
+        return Get<GameObject>(Player, "Boss");
+    }
+
     public static T Get<T>(object target, string field)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)

@@ -79,18 +79,11 @@ public class StageTests
         Assert.Equal(30, robot.transform.rotation.eulerAngles.y, 1);
     }
 
-    static GunWeapon LockOn()
-    {
-        var gun = Play.Get<GameObject>(Play.Player, "Right").GetComponent<GunWeapon>();
-        for (int i = 0; i < 40 && !gun.HasEnemy; i++) Play.Seconds(0.25f);
-        return gun;
-    }
-
     [Fact]
     public void AnEnemyInSightIsLockedAndTheGunsHitIt()
     {
         Play.Stage(1);
-        GunWeapon gun = LockOn();
+        GunWeapon gun = Play.LockOn();
         Assert.True(gun.HasEnemy);
         Assert.NotNull(Shell.Find("HUD/Target"));
         var tank = gun.Enemy.GetComponent<NavTank1>();
@@ -154,18 +147,10 @@ public class StageTests
         Assert.True(Vector3.Angle(guide.forward, next.transform.position - guide.position) < 2);
     }
 
-    static GameObject BossAfterTheLastTank()
-    {
-        Play.Stage(1);
-        foreach (var tank in Play.Enemies) tank.GetComponent<NavTank1>().takeDamage(1001);
-        Play.Run("frames 1");
-        return Play.Get<GameObject>(Play.Player, "Boss");
-    }
-
     [Fact]
     public void TheBossComesAfterTheLastTankShootsAndItsDeathEndsTheStage()
     {
-        GameObject boss = BossAfterTheLastTank();
+        GameObject boss = Play.BossAfterTheLastTank();
         var video = Shell.Find("Player").GetComponent<Player>();
         Assert.Null(Shell.Find("HUD"));
         Assert.True(Play.Get<UnityEngine.Video.VideoPlayer>(video, "video").enabled);
