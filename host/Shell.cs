@@ -47,6 +47,18 @@ namespace Host
 
         public static void Execute(string line)
         {
+            try
+            {
+                Carry(line);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+            {
+                Console.WriteLine("[bad command] " + line.Trim());
+            }
+        }
+
+        static void Carry(string line)
+        {
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) return;
             string rest = words.Length > 1 ? words[1] : "";
@@ -120,7 +132,15 @@ namespace Host
                     MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                         .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (argument.HasValue ? 1 : 0));
                     if (m == null) continue;
-                    m.Invoke(mb, argument.HasValue ? new object[] { argument.Value } : null);
+                    try
+                    {
+                        m.Invoke(mb, argument.HasValue ? new object[] { argument.Value } : null);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        // As in Unity, an exception in a button's handler is logged and the game goes on.
+                        Console.Error.WriteLine($"{e.InnerException.GetType().Name}: {e.InnerException.Message} ({mb.GetType().Name}.{method})");
+                    }
                     return;
                 }
             Console.WriteLine("[click] nothing on the screen has " + method);

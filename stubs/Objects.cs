@@ -89,8 +89,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -168,7 +166,7 @@ namespace UnityEngine
         internal GameObject m_gameObject;
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject.transform;
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
+        public string tag => m_gameObject.tag;
         public override string name { get => m_gameObject.name; set => m_gameObject.name = value; }
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
 
@@ -274,7 +272,7 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
 
-        public Transform parent { get => m_parent; set => SetParent(value); }
+        public Transform parent => m_parent;
 
         public Transform root => m_parent == null ? this : m_parent.root;
 
@@ -292,8 +290,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
