@@ -86,8 +86,16 @@ public class StageTests
         GunWeapon gun = Play.LockOn();
         Assert.True(gun.HasEnemy);
         Assert.NotNull(Shell.Find("HUD/Target"));
-        var tank = gun.Enemy.GetComponent<NavTank1>();
         Assert.Same(Play.Nearest(Play.Robot.transform.position), gun.Enemy);
+
+        // While locked, Change moves the lock to the nearest enemy in sight.
+        GameObject other = Play.Enemies.First(e => e != gun.Enemy);
+        other.transform.position = Play.Robot.transform.position + new Vector3(0, 0, -20);
+        Play.Run("frames 2");
+        Assert.NotSame(other, gun.Enemy);
+        Play.Run("press Change");
+        Assert.Same(other, gun.Enemy);
+        var tank = other.GetComponent<NavTank1>();
 
         // A new gun reloads, then waits its cooldown, before the first shot.
         Play.Run("hold 1pFireR");
