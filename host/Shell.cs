@@ -125,10 +125,10 @@ namespace Host
         // A UI button: calls that public method on the active component of the scene that has it.
         static void Click(string method, int? argument)
         {
-            foreach (var go in SceneObjects())
-                foreach (var mb in go.transform.GetComponentsInChildren<MonoBehaviour>())
+            foreach (var root in Scenes.Roots.Where(r => r != null && r.activeInHierarchy))
+                foreach (var mb in root.transform.GetComponentsInChildren<MonoBehaviour>())
                 {
-                    if (mb.gameObject != go || !mb.enabled) continue;
+                    if (!mb.enabled) continue;
                     MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                         .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (argument.HasValue ? 1 : 0));
                     if (m == null) continue;

@@ -105,8 +105,6 @@ namespace UnityEngine
             return list;
         }
 
-        static bool Moves(Collider c) => c.GetComponent<Rigidbody>() != null || c is CharacterController;
-
         internal static void Clear()
         {
             lastCenter.Clear();
@@ -124,14 +122,19 @@ namespace UnityEngine
             }
             var colliders = ActiveColliders();
             var now = new Dictionary<Collider, Vector3>();
-            foreach (var c in colliders) now[c] = c.WorldCenter;
+            var moving = new HashSet<Collider>();
+            foreach (var c in colliders)
+            {
+                now[c] = c.WorldCenter;
+                if (c.GetComponent<Rigidbody>() != null || c is CharacterController) moving.Add(c);
+            }
             var found = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
                     if (a.id > b.id) (a, b) = (b, a);
-                    if (!(Moves(a) || Moves(b)) || a.transform.root == b.transform.root) continue;
+                    if (!(moving.Contains(a) || moving.Contains(b)) || a.transform.root == b.transform.root) continue;
                     Vector3 from = (lastCenter.TryGetValue(a, out var pa) ? pa : now[a]) - (lastCenter.TryGetValue(b, out var pb) ? pb : now[b]);
                     Vector3 to = now[a] - now[b];
                     if (SegmentDistance(from, to, Vector3.zero) <= a.WorldRadius + b.WorldRadius) found.Add((a, b));
