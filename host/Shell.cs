@@ -173,10 +173,26 @@ namespace Host
                 if (go.GetComponent<Text>() is Text text) Console.WriteLine($"  {PathOf(go)}: {text.text.Replace("\r\n", " | ")}");
                 if (go.GetComponent<InputField>() is InputField field) Console.WriteLine($"  {PathOf(go)}: [{field.text}]");
                 if (go.GetComponent<Slider>() is Slider slider) Console.WriteLine($"  {PathOf(go)}: {slider.value:F2}");
+                if (go.GetComponent<Image>() is Image image)
+                {
+                    Color c = image.color;
+                    Console.WriteLine($"  {PathOf(go)}: colour ({c.r:F2}, {c.g:F2}, {c.b:F2}, {c.a:F2})" + (image.fillAmount < 1 ? $" fill {image.fillAmount:F2}" : ""));
+                }
             }
-            foreach (var tag in new[] { "Player", "Enemy" })
+            var tags = new[] { "Player", "Enemy" };
+            foreach (var tag in tags)
                 foreach (var go in GameObject.FindGameObjectsWithTag(tag))
                     Console.WriteLine($"  {tag} {go.name} at {go.transform.position}");
+            // The scene's own root objects that hold a game script, where they are and which way they face.
+            Assembly game = typeof(global::Player).Assembly;
+            foreach (var go in Scenes.Roots.Where(r => r != null && r.activeInHierarchy && !tags.Contains(r.tag)))
+            {
+                if (!go.transform.GetComponentsInChildren<MonoBehaviour>().Any(mb => mb.gameObject == go && mb.GetType().Assembly == game)) continue;
+                string line = $"  {go.name} at {go.transform.position} y {go.transform.rotation.eulerAngles.y:F0}";
+                if (go.transform.Find("Head") is Transform head) line += $", Head y {head.rotation.eulerAngles.y:F0}";
+                if (go.GetComponent<Rigidbody>() is Rigidbody body) line += $", velocity {body.velocity}";
+                Console.WriteLine(line);
+            }
         }
     }
 }
