@@ -308,7 +308,7 @@ public class BossGun : MonoBehaviour
     IEnumerator Reload()
     {
         // Firing is blocked for Relord seconds, then the magazine is refilled.
-        cooltime = Weapondata.Relord;
+        cooltime = 0;
 
         fireable = false;
         yield return new WaitForSeconds(Weapondata.Relord);

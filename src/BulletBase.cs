@@ -38,7 +38,8 @@ public class BulletBase : MonoBehaviour
 
     public List<GameObject> pool;
     private void DestoryBullet() {
-        pool.Add(this.gameObject);
+        // A second hit in the same physics step must not pool the bullet twice.
+        if (!pool.Contains(this.gameObject)) pool.Add(this.gameObject);
         this.gameObject.SetActive(false);
     }
     private void OnCollisionEnter(Collision collision)

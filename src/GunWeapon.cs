@@ -175,7 +175,7 @@ public class GunWeapon : MonoBehaviour,WeaponInterface
     {
         //等速直線運動の敵と等速の弾の予測射撃
         //弾の進む速度＊deltatimeのことだと思われる
-        bulletSpeed *= Time.fixedDeltaTime;
+        bulletSpeed *= Time.deltaTime;
         //敵のベクトルの求める
         Vector3 v = targetPosition - targetPrePosition;
         //h = P −S
@@ -241,7 +241,7 @@ public class GunWeapon : MonoBehaviour,WeaponInterface
         if (HasEnemy) {
             // EnemyPos still holds last frame's position here, so v is the movement over one
             // frame.
-            Vector3 EVec = LinePrediction2(FireAnchor.position, Enemy.transform.position, EnemyPos, Weapondata.Speed * 10);
+            Vector3 EVec = LinePrediction2(FireAnchor.position, Enemy.transform.position, EnemyPos, Weapondata.Speed * 2);
 
             //銃口と敵座標のベクトルを求める
              SideRot(EVec);
@@ -275,7 +275,8 @@ public class GunWeapon : MonoBehaviour,WeaponInterface
 
     public void Fire() {
         GameObject Bullettemp;
-        // Takes the oldest pooled bullet. Indexing an empty list throws.
+        // Takes the oldest pooled bullet; while every bullet is still in flight there is none to fire.
+        if (Bulletpool.Count == 0) return;
         Bullettemp = Bulletpool[0];
         Bulletpool.RemoveAt(0);
 
@@ -307,12 +308,13 @@ public class GunWeapon : MonoBehaviour,WeaponInterface
     IEnumerator Reload()
     {
         MagText.text = "RELOAD";
-        cooltime = Weapondata.Relord;
+        cooltime = 0;
         fireable = false;
         yield return new WaitForSeconds(Weapondata.Relord);
 
         fireable = true;
         // The magazine refills only after the full wait.
         Mag = Weapondata.Magagine;
+        MagText.text = Mag + " / " + Weapondata.Magagine;
     }
 }

@@ -41,7 +41,7 @@ public class MissileEnemy : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        transform.LookAt(100 * lastvec);
+        transform.LookAt(transform.position + 100 * lastvec);
         var d = (this.Player.transform.position - pos);
 
         var a = Vector3.zero;

@@ -245,7 +245,7 @@ public class NavBoss : StatefulObjectBase<NavBoss, NavBossState>
 
 
             // パスが無効でなければ、目的地を再設定し移動を開始する
-            if (owner.navAgent.pathStatus != NavMeshPathStatus.PathInvalid)
+            if (!owner.navAgent.pathPending)
             {
                 owner.navAgent.SetDestination(owner.player.position);
             }
@@ -358,7 +358,7 @@ public class NavBoss : StatefulObjectBase<NavBoss, NavBossState>
             Vector3 Ntarget = owner.transform.position * 2 - owner.player.position;
             // Uses the player's height for the destination.
             Ntarget.y = owner.player.position.y;
-            if (owner.navAgent.pathStatus != NavMeshPathStatus.PathInvalid)
+            if (!owner.navAgent.pathPending)
             {
                 owner.navAgent.SetDestination(Ntarget);
             }

@@ -213,7 +213,7 @@ public class NavTank : StatefulObjectBase<NavTank, NavTankState>
             }
 
             //迷路探知ナビ
-            if (owner.navAgent.pathStatus != NavMeshPathStatus.PathInvalid)
+            if (!owner.navAgent.pathPending)
             {
                 owner.navAgent.SetDestination(owner.player.position);
             }
@@ -394,7 +394,7 @@ public class NavTank : StatefulObjectBase<NavTank, NavTankState>
             //迷路探知ナビ
             dist_Difference = owner.transform.position * 2 - owner.player.position;
             dist_Difference.y = owner.player.position.y;
-            if (owner.navAgent.pathStatus != NavMeshPathStatus.PathInvalid)
+            if (!owner.navAgent.pathPending)
             {
                 owner.navAgent.SetDestination(dist_Difference);
             }
@@ -428,9 +428,8 @@ public class NavTank : StatefulObjectBase<NavTank, NavTankState>
 
         public override void Execute()
         {
-            // Runs every frame while in this state, and acts on the component that owner refers
-            // to, not on its GameObject.
-            Destroy(owner);
+            // Runs every frame while in this state, and removes the whole tank object.
+            Destroy(owner.gameObject);
         }
 
         public override void Exit()

@@ -255,7 +255,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
             }
 
             //迷路探知ナビ
-            if (owner.navAgent.pathStatus != NavMeshPathStatus.PathInvalid)
+            if (!owner.navAgent.pathPending)
             {
                 owner.navAgent.SetDestination(owner.player.position);
             }
@@ -429,7 +429,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
             //迷路探知ナビ
             dist_Difference = owner.transform.position * 2 - owner.player.position;
             dist_Difference.y = owner.player.position.y;
-            if (owner.navAgent.pathStatus != NavMeshPathStatus.PathInvalid)
+            if (!owner.navAgent.pathPending)
             {
                 owner.navAgent.SetDestination(dist_Difference);
             }

@@ -97,7 +97,7 @@ public class ScoreManager : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
         defeatedScore.text = (4000 * defeatedEnemy / MaxEnemy).ToString();
         yield return new WaitForSeconds(0.2f);
-        hitRateText.text = (1 - hitRate).ToString("2") + "%";
+        hitRateText.text = ((1 - hitRate) * 100).ToString("0") + "%";
         yield return new WaitForSeconds(0.2f);
         hitrateScore.text = (4000 * (1 - hitRate)).ToString("0");
         yield return new WaitForSeconds(0.2f);
@@ -120,7 +120,7 @@ public class ScoreManager : MonoBehaviour
     }
     public void Save(int _score)
     {
-        PlayerPrefs.SetInt(key, score);
+        PlayerPrefs.SetInt(key, _score);
         PlayerPrefs.Save();
         Init();
     }

@@ -145,11 +145,11 @@ public class ShotGun : MonoBehaviour,WeaponInterface
     }
     /// <summary>
     /// Solves |D + V t| = s t for t, with V the target's move since the last frame and s the
-    /// bullet's travel per fixed step. That gives a t² + 2b t + c = 0.
+    /// bullet's travel per frame. That gives a t² + 2b t + c = 0.
     /// </summary>
     public Vector3 LinePrediction2(Vector3 shotPosition, Vector3 targetPosition, Vector3 targetPrePosition,float bulletSpeed)
     {
-        bulletSpeed *= Time.fixedDeltaTime;
+        bulletSpeed *= Time.deltaTime;
 
         Vector3 V = targetPosition - targetPrePosition;
         Vector3 D = targetPosition - shotPosition;
@@ -224,7 +224,8 @@ public class ShotGun : MonoBehaviour,WeaponInterface
     public void Fire()
     {
         // A volley of five pellets from the front of the pool. Each gets a random rotation of up
-        // to ±5 degrees on every axis.
+        // to ±5 degrees on every axis. It waits while fewer than five are back in the pool.
+        if (Bulletpool.Count < 5) return;
         for(int i = 0; i < 5; i++)
         {
             GameObject obj = Bulletpool[0];
@@ -234,7 +235,7 @@ public class ShotGun : MonoBehaviour,WeaponInterface
             obj.GetComponent<BulletBase>().Initialize();
             obj.SetActive(true);
             obj.GetComponent<Rigidbody>().velocity = Quaternion.Euler(UnityEngine.Random.Range(-5F, 5F), UnityEngine.Random.Range(-5F, 5F), UnityEngine.Random.Range(-5F, 5F)) * FireAnchor.forward * Weapondata.Speed * 10;
-            Mag -= 5;
+            Mag -= 1;
             MagText.text = Mag + " / " + Weapondata.Magagine;
             if (Mag <= 0)
             {
@@ -254,10 +255,11 @@ public class ShotGun : MonoBehaviour,WeaponInterface
     IEnumerator Reload()
     {
         MagText.text = "RELOAD";
-        cooltime = Weapondata.Relord;
+        cooltime = 0;
         fireable = false;
         yield return new WaitForSeconds(Weapondata.Relord);
         fireable = true;
         Mag = Weapondata.Magagine;
+        MagText.text = Mag + " / " + Weapondata.Magagine;
     }
 }

@@ -33,7 +33,7 @@ public class TargetSight : MonoBehaviour
     {
         var b = transform.InverseTransformPoint(g.transform.position);
         Vector3 a = b * (10.0F / b.z);
-        if(a.x > SW.localPosition.x && a.y > SW.localPosition.y && a.x < NE.localPosition.x && a.y < NE.localPosition.y)
+        if(b.z > 0 && a.x > SW.localPosition.x && a.y > SW.localPosition.y && a.x < NE.localPosition.x && a.y < NE.localPosition.y)
         {
             return true;
         }

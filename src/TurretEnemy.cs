@@ -84,7 +84,7 @@ public class TurretEnemy : StatefulObjectBase<TurretEnemy, TurretState>
     }
 
     /// <summary>
-    /// Started by name, so that StopCoroutine(nameof(SHOT)) in StateWait.Exit can cancel it. IsShot
+    /// Started by name, so that StopCoroutine(nameof(SHOT)) in StateShot.Exit can cancel it. IsShot
     /// stays true for the whole 3 second wait, which keeps Execute from starting a second copy
     /// every frame.
     /// </summary>
@@ -198,6 +198,10 @@ public class TurretEnemy : StatefulObjectBase<TurretEnemy, TurretState>
 
         public override void Exit()
         {
+            // Cancels any pending shot on leaving range and clears the flag, so a new cycle can
+            // start on return.
+            owner.IsShot = false;
+            owner.StopCoroutine(nameof(SHOT));
         }
     }
 
@@ -231,10 +235,6 @@ public class TurretEnemy : StatefulObjectBase<TurretEnemy, TurretState>
 
         public override void Exit()
         {
-            // Cancels any pending shot on leaving range and clears the flag, so a new cycle can
-            // start on return.
-            owner.IsShot = false;
-            owner.StopCoroutine(nameof(SHOT));
         }
     }
 }

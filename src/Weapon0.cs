@@ -9,7 +9,7 @@ public class Weapon0 : ScriptableObject
     public int Damage;
     public int Magagine;
     /// <summary>
-    /// Seconds, used both as the reload wait and the cooldown.
+    /// The reload wait in seconds.
     /// </summary>
     public int Relord;
     public int range;

@@ -205,8 +205,6 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-
     // Goes straight toward its destination on the ground plane: an open plane, every path complete.
     public class NavMeshAgent : Behaviour
     {
@@ -215,7 +213,7 @@ namespace UnityEngine.AI
         public bool isStopped;
         public bool updateRotation = true;
         Vector3? destination;
-        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
+        public bool pathPending => false;
 
         public bool SetDestination(Vector3 target)
         {

@@ -113,11 +113,11 @@ public class RuleTests
         foreach (var predict in new System.Func<Vector3, Vector3, Vector3, float, Vector3>[] { gun.LinePrediction2, shotGun.LinePrediction2 })
         {
             Assert.Equal(target, predict(Vector3.zero, target, target, 100));
-            // 100 units a second is 2 a fixed step; the target moves 1 a step along x.
+            // 100 units a second is 100/60 a frame; the target moves 1 a frame along x.
             Vector3 aim = predict(Vector3.zero, target, target - new Vector3(1, 0, 0), 100);
-            float steps = aim.x - target.x;
-            Assert.True(steps > 0);
-            Assert.Equal(2 * steps, aim.magnitude, 2);
+            float frames = aim.x - target.x;
+            Assert.True(frames > 0);
+            Assert.Equal(100 / 60f * frames, aim.magnitude, 2);
         }
     }
 

@@ -33,6 +33,11 @@ public class SandboxTests
         Play.Seconds(3.5f);
         Assert.True(turret.GetComponent<TurretEnemy>().IsCurrentState(TurretState.SHOT));
         Assert.True(Play.Get<int>(Play.Player, "HP") < hp);
+
+        // A destroyed NavTank leaves the scene.
+        navTank.GetComponent<NavTank>().ChangeState(NavTankState.DSTROY);
+        Play.Run("frames 2");
+        Assert.Null(Shell.Find("NavTank"));
     }
 
     [Fact]

@@ -109,6 +109,7 @@ public class ScreenTests
         Assert.NotNull(Shell.Find("Canvas/Failure"));
         Assert.Null(Shell.Find("Canvas/Clear"));
         Assert.Equal("0/11", Play.Text("Canvas/Defeated"));
+        Assert.Equal("100%", Play.Text("Canvas/HitRate"));
         Assert.Equal("4000", Play.Text("Canvas/HitRateScore"));
         Assert.Equal("14:59/ 15:00", Play.Text("Canvas/Time"));
         Assert.Equal("5999", Play.Text("Canvas/Score"));
@@ -121,7 +122,7 @@ public class ScreenTests
         Assert.Equal("Old/One", PlayerPrefs.GetString("NameNORMAL3", ""));
         Assert.Equal(1000, PlayerPrefs.GetInt("NORMAL4"));
 
-        Play.Run("click Save 0");
+        Play.Run("click Save 5999");
         Assert.Equal(5999, PlayerPrefs.GetInt("NORMAL"));
         Play.Run("press Submit", "frames 1");
         Assert.NotNull(Shell.Find("Title"));

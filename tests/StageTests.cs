@@ -41,6 +41,11 @@ public class StageTests
         Assert.Equal(right.Name, Play.Text("HUD/NameR"));
         Assert.Equal(left.Name, Play.Text("HUD/NameL"));
         Assert.Equal("RELOAD", Play.Text("HUD/MagR"));
+
+        // After its 3 second reload, the shotgun's volley of five takes five off its magazine.
+        Play.Seconds(3.1f);
+        Play.Run("press 1pFireL");
+        Assert.Equal("45 / 50", Play.Text("HUD/MagL"));
     }
 
     [Fact]
@@ -97,7 +102,21 @@ public class StageTests
         Assert.Same(other, gun.Enemy);
         var tank = other.GetComponent<NavTank1>();
 
-        // A new gun reloads, then waits its cooldown, before the first shot.
+        // Circling the gun at 30 units a second, the enemy is led by asin(30 / 300), 5.7 degrees:
+        // the pistol's bullets fly at twice its Speed of 150.
+        other.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
+        Transform pivot = Play.Get<Transform>(gun, "sideSpin"), anchor = Play.Get<Transform>(gun, "FireAnchor");
+        Vector3 start = other.transform.position - pivot.position;
+        start = new Vector3(start.x, 0, start.z).normalized * 40;
+        for (int i = 0; i < 40; i++)
+        {
+            // 0.5 units a frame, 0.716 degrees at 40 units.
+            other.transform.position = pivot.position + Quaternion.Euler(0, (i - 30) * 0.716f, 0) * start;
+            Play.Run("frames 1");
+        }
+        Assert.InRange(Vector3.Angle(anchor.forward, other.transform.position - anchor.position), 5.5f, 6f);
+
+        // A new gun reloads before its first shot.
         Play.Run("hold 1pFireR");
         Play.Seconds(4);
         Assert.True(tank.HP < 1000);
@@ -105,9 +124,10 @@ public class StageTests
         for (int i = 0; i < 60 && Play.Text("HUD/MagR") != "RELOAD"; i++) Play.Run("frames 10");
         Assert.Equal("RELOAD", Play.Text("HUD/MagR"));
         Play.Run("release 1pFireR");
-        Play.Seconds(3);
+        // Once the 2 second reload is over, the full magazine shows and fires at once.
+        Play.Seconds(2.5f);
+        Assert.Equal("12 / 12", Play.Text("HUD/MagR"));
         Assert.Equal(12, gun.Bulletpool.Count);
-        Play.Seconds(1);
         Play.Run("press 1pFireR");
         Assert.Equal("11 / 12", Play.Text("HUD/MagR"));
     }
@@ -178,6 +198,13 @@ public class StageTests
         Assert.True(boss.transform.position.z > z + 15);
         foreach (var launcher in boss.transform.GetComponentsInChildren<LaunchMissiles>())
             Assert.Contains(Play.Get<System.Collections.Generic.List<GameObject>>(launcher, "Missiles"), m => m.activeSelf);
+        // A missile faces the way it flew in the last frame.
+        Transform missile = Play.Get<System.Collections.Generic.List<GameObject>>(boss.transform.GetComponentsInChildren<LaunchMissiles>()[0], "Missiles").First(m => m.activeSelf).transform;
+        Vector3 from = missile.position;
+        Play.Run("frames 1");
+        Vector3 flight = missile.position - from;
+        Play.Run("frames 1");
+        Assert.True(Vector3.Angle(missile.forward, flight) < 0.1f);
 
         // It stops to shoot at 40 units: int 39 % 7 + 5 gives 9 seconds of gun 0.
         var nav = boss.GetComponent<NavBoss>();
