@@ -7,7 +7,7 @@ using UnityEngine.AI;
 /// Order must match the stateList.Add order in Initialize, because ChangeState indexes that list by
 /// the enum's integer: WAIT 0 through DSTROY 4.
 /// </summary>
-public enum NavTank11State
+public enum NavTank1State
 {
     WAIT,
     PURSUIT,
@@ -20,7 +20,7 @@ public enum NavTank11State
 /// Tank with an extra idle band: beyond pursuitLevel it waits in place. Bullets come from Manager
 /// instead of being instantiated.
 /// </summary>
-public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
+public class NavTank1 : StatefulObjectBase<NavTank1, NavTank1State>
 {
     /// <summary>
     /// Must be set before the first shot, because SHOT calls Manager.getTankBullet().
@@ -58,7 +58,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
     private Transform barrel;
     private Transform muzzle;
 
-    private NavTank11State state;
+    private NavTank1State state;
 
     private NavMeshAgent navAgent;
 
@@ -93,7 +93,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
         stateMachine = new StateMachine<NavTank1>();
 
         // Starts idle with the agent stopped; the first AreaCheck picks the real state.
-        state = NavTank11State.WAIT;
+        state = NavTank1State.WAIT;
         ChangeState(state);
     }
 
@@ -105,19 +105,19 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
         // pursuitLevel PURSUIT, and otherwise WAIT.
         if (DistanceSquere < escapeLevel)
         {
-            state = NavTank11State.ESCAPE;
+            state = NavTank1State.ESCAPE;
         }
         else if(escapeLevel <= DistanceSquere && DistanceSquere < shotLevel)
         {
-            state = NavTank11State.SHOT;
+            state = NavTank1State.SHOT;
         }
         else if (shotLevel <= DistanceSquere && DistanceSquere < pursuitLevel)
         {
-            state = NavTank11State.PURSUIT;
+            state = NavTank1State.PURSUIT;
         }
         else if (pursuitLevel <= DistanceSquere)
         {
-            state = NavTank11State.WAIT;
+            state = NavTank1State.WAIT;
         }
 
     }
@@ -131,7 +131,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
         HP -= damage;
         if(HP < 0)
         {
-            ChangeState(NavTank11State.DSTROY);
+            ChangeState(NavTank1State.DSTROY);
         }
     }
 
@@ -177,7 +177,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
             owner.AreaCheck();
 
             // Transitions only on a change, so Enter and Exit don't repeat every frame.
-            if (owner.state != NavTank11State.WAIT)
+            if (owner.state != NavTank1State.WAIT)
             {
                 owner.ChangeState(owner.state);
             }
@@ -262,7 +262,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
 
             owner.AreaCheck();
 
-            if (owner.state != NavTank11State.PURSUIT)
+            if (owner.state != NavTank1State.PURSUIT)
             {
                 owner.ChangeState(owner.state);
             }
@@ -347,7 +347,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
             owner.AreaCheck();
 
             // Leaving SHOT cancels any shot still within its 1 second delay.
-            if (owner.state != NavTank11State.SHOT)
+            if (owner.state != NavTank1State.SHOT)
             {
                 owner.ChangeState(owner.state);
             }
@@ -436,7 +436,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank11State>
 
             owner.AreaCheck();
 
-            if (owner.state != NavTank11State.ESCAPE)
+            if (owner.state != NavTank1State.ESCAPE)
             {
                 owner.ChangeState(owner.state);
             }

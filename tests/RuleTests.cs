@@ -53,7 +53,7 @@ public class RuleTests
     {
         Play.Stage(1);
         var tank = Play.Nearest(Play.Robot.transform.position).GetComponent<NavTank1>();
-        foreach (var (distance, state) in new[] { (100f, NavTank11State.WAIT), (60f, NavTank11State.PURSUIT), (30f, NavTank11State.SHOT), (10f, NavTank11State.ESCAPE), (90f, NavTank11State.WAIT) })
+        foreach (var (distance, state) in new[] { (100f, NavTank1State.WAIT), (60f, NavTank1State.PURSUIT), (30f, NavTank1State.SHOT), (10f, NavTank1State.ESCAPE), (90f, NavTank1State.WAIT) })
         {
             At(tank, distance);
             Assert.True(tank.IsCurrentState(state), $"{distance}: {state}");
