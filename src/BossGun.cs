@@ -277,17 +277,17 @@ public class BossGun : MonoBehaviour
             Rall.RallFire();
 
             // 9 is passed as a layer mask, so only layers in those bits are hit.
-            RaycastHit[] a = Physics.RaycastAll(new Ray(FireAnchor.position, FireAnchor.forward), 1000, 9);
-            foreach (var b in a)
+            RaycastHit[] hits = Physics.RaycastAll(new Ray(FireAnchor.position, FireAnchor.forward), 1000, 9);
+            foreach (var hit in hits)
             {
-                if (b.collider.gameObject.tag == "Player")
+                if (hit.collider.gameObject.tag == "Player")
                 {
                     // The beam damages the player by 120, not Weapondata.Damage.
-                    b.collider.gameObject.GetComponent<Player>().Damaged(120);
+                    hit.collider.gameObject.GetComponent<Player>().Damaged(120);
                 }
                 else
                 {
-                    Debug.Log(b.collider.gameObject.name);
+                    Debug.Log(hit.collider.gameObject.name);
                 }
             }
         }

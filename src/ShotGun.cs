@@ -89,9 +89,9 @@ public class ShotGun : MonoBehaviour,WeaponInterface
     {
         var obj = Instantiate(Bullet, FireAnchor.position, FireAnchor.rotation);
         Bulletpool.Add(obj);
-        var Bullb = obj.GetComponent<BulletBase>();
-        Bullb.data = Weapondata;
-        Bullb.pool = Bulletpool;
+        var bulletbase = obj.GetComponent<BulletBase>();
+        bulletbase.data = Weapondata;
+        bulletbase.pool = Bulletpool;
         obj.SetActive(false);
     }
 

@@ -31,9 +31,9 @@ public class TargetSight : MonoBehaviour
     /// </summary>
     bool CheckRockable(GameObject g)
     {
-        var b = transform.InverseTransformPoint(g.transform.position);
-        Vector3 a = b * (10.0F / b.z);
-        if(b.z > 0 && a.x > SW.localPosition.x && a.y > SW.localPosition.y && a.x < NE.localPosition.x && a.y < NE.localPosition.y)
+        var local = transform.InverseTransformPoint(g.transform.position);
+        Vector3 onPlane = local * (10.0F / local.z);
+        if(local.z > 0 && onPlane.x > SW.localPosition.x && onPlane.y > SW.localPosition.y && onPlane.x < NE.localPosition.x && onPlane.y < NE.localPosition.y)
         {
             return true;
         }
