@@ -23,8 +23,8 @@ public class HP : MonoBehaviour
     public void Damaged()
     {
         Debug.Log(NowHP + "And" + MaxHP);
-        // The casts avoid integer division: 30 of 120 gives 0.25. MaxHP must be non-zero.
-        Green.fillAmount = (float)NowHP/(float)MaxHP;
+        // The cast avoids integer division: 30 of 120 gives 0.25. MaxHP must be non-zero.
+        Green.fillAmount = (float)NowHP/MaxHP;
     }
 
     // Start is called before the first frame update

@@ -128,10 +128,10 @@ public class Player : MonoBehaviour
 		}
 		RightInter = Right.GetComponent<WeaponInterface>();
 		RightInter.Setparameter(RightData, "1pFireR", text[1]);
-		text[3].text = (RightData.Name);
+		text[3].text = RightData.Name;
 		LeftInter = Left.GetComponent<WeaponInterface>();
 		LeftInter.Setparameter(LeftData, "1pFireL", text[2]);
-		text[4].text = (LeftData.Name);
+		text[4].text = LeftData.Name;
 		Root = transform;
 		Anim = Maincamera.GetComponent<Animator>();
 		SetParameter();
@@ -184,7 +184,7 @@ public class Player : MonoBehaviour
 			index = 1;
 		}
 		var Arm = Instantiate(WeaponPrefab[ModelID[1][Assemble.ID[index]]], transform, false);
-		if (!(right))
+		if (!right)
 		{
 			// The left arm is the right prefab mirrored by negating its x scale and its x
 			// position.
@@ -375,7 +375,7 @@ public class Player : MonoBehaviour
 		{
 			ScoreManager.timer -= Time.deltaTime;
 			// Minutes and seconds are not zero-padded, so 125.7 s shows as "2:5".
-			Timer.text = ((int)(ScoreManager.timer / 60) + ":" + (int)(ScoreManager.timer % 60)).ToString();
+			Timer.text = (int)(ScoreManager.timer / 60) + ":" + (int)(ScoreManager.timer % 60);
 			if (ScoreManager.timer < 0)
 			{
 				ScoreManager.timer = 0;
@@ -515,7 +515,7 @@ public class Player : MonoBehaviour
 		GetComponent<AudioSource>().clip = BossBGM;
 		GetComponent<AudioSource>().Play();
 		// The wait lasts the full clip length before the boss appears.
-		yield return new WaitForSeconds(((float)video.clip.length));
+		yield return new WaitForSeconds((float)video.clip.length);
 		Boss.SetActive(true);
 		Targetrect.root.gameObject.SetActive(true);
 		EnemyList.Add(Boss);
@@ -633,7 +633,7 @@ public class Player : MonoBehaviour
 		HP -= damege;
 		HPBar.NowHP = HP;
 		HPBar.Damaged();
-		text[0].text = (HP).ToString();
+		text[0].text = HP.ToString();
 		// Only HP strictly below zero destroys the robot, so HP of exactly 0 survives.
 		if (HP < 0)
 		{

@@ -4,7 +4,7 @@ using UnityEngine;
 public class RotateTarget : MonoBehaviour
 {
     [SerializeField] Image tar;
-    double a;
+    float a;
     float f;
     // Start is called before the first frame update
     void Start()
@@ -23,7 +23,7 @@ public class RotateTarget : MonoBehaviour
         // at 2 to stay small.
         a = Mathf.Abs(Mathf.Sin(f * Mathf.PI));
         Color col = tar.color;
-        col.a = (float)a;
+        col.a = a;
         tar.color = col;
         
         if (f >= 2f)

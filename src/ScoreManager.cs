@@ -101,7 +101,7 @@ public class ScoreManager : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
         hitrateScore.text = (4000 * (1 - hitRate)).ToString("0");
         yield return new WaitForSeconds(0.2f);
-        timeText.text = ((int)(timer / 60) + ":" + (int)(timer % 60)).ToString() + "/ 15:00" ;
+        timeText.text = (int)(timer / 60) + ":" + (int)(timer % 60) + "/ 15:00";
         yield return new WaitForSeconds(0.2f);
         timeScore.text = (2000 * timer / 900).ToString("0");
         yield return new WaitForSeconds(0.2f);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-[CreateAssetMenuAttribute(menuName = "Weapon")]
+[CreateAssetMenu(menuName = "Weapon")]
 public class Weapon0 : ScriptableObject
 {
     public string Name;
