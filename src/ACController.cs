@@ -26,7 +26,6 @@ public class ACController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        var leg = GetComponent<LegInterface>();
         rid = GetComponent<Rigidbody>();
     }
 

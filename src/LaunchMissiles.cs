@@ -57,12 +57,10 @@ public class LaunchMissiles : MonoBehaviour
     /// </summary>
     void Fire()
     {
-        // プールのカウント
-        int i = 0;
         // プールの数が上限を超えないよう確認しながら一時非表示の弾を出す
         for (int t = 0; t < pooledAmount; t++)
         {
-            if (i < pooledAmount && Missiles[t].activeInHierarchy == false)
+            if (Missiles[t].activeInHierarchy == false)
             {
                 // 弾(発車口)の位置を自分自身に合わせる
                 Missiles[t].transform.position = transform.position;
