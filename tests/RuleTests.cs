@@ -3,7 +3,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules that the jobs rest on.</summary>
+/// <summary>State changes, distance bands, lead prediction and the camera clamp.</summary>
 public class RuleTests
 {
     public enum Phase { A, B }
