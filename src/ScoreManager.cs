@@ -68,7 +68,7 @@ public class ScoreManager : MonoBehaviour
             GameText[1].SetActive(true);
         }
         // Integer division, so kills score in whole steps: 3 of 6 kills gives 4000*3/6 = 2000.
-        score += (4000 * defeatedEnemy / MaxEnemy);
+        score += 4000 * defeatedEnemy / MaxEnemy;
         // hitRate is used as a miss fraction: hitRate 0.25 adds 4000*0.75 = 3000.
         score += (int)(4000 * (1 - hitRate));
         Debug.Log(score);

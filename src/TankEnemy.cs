@@ -106,7 +106,7 @@ public class TankEnemy : StatefulObjectBase<TankEnemy, TankState>
         Vector3 dis = (player.position - transform.position).normalized;
         GameObject obj =
             Instantiate(missile, transform.position + dis, Quaternion.identity);
-        obj.transform.LookAt((player));
+        obj.transform.LookAt(player);
         obj.transform.Rotate(90, 0, 0);
         obj.GetComponent<Rigidbody>()
            .AddForce(dis * 100f);
