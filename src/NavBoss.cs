@@ -134,7 +134,7 @@ public class NavBoss : StatefulObjectBase<NavBoss, NavBossState>
     {
         HP -= damage;
         // Strictly below zero: HP of exactly 0 does not destroy the boss.
-        if (HP < 0)
+        if (HP < 0 && !IsCurrentState(NavBossState.DSTROY))
         {
             ChangeState(NavBossState.DSTROY);
         }

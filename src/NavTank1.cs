@@ -129,7 +129,7 @@ public class NavTank1 : StatefulObjectBase<NavTank1, NavTank1State>
     public void takeDamage(int damage)
     {
         HP -= damage;
-        if(HP < 0)
+        if(HP < 0 && !IsCurrentState(NavTank1State.DSTROY))
         {
             ChangeState(NavTank1State.DSTROY);
         }

@@ -162,8 +162,12 @@ public class StageTests
         Transform guide = Shell.Find("Player/Guide").transform;
         GameObject tank = Play.Nearest(guide.position);
         Vector3 where = tank.transform.position;
+        int played = EffekseerSystem.Played.Count;
         tank.GetComponent<NavTank1>().takeDamage(1001);
+        // A second hit in the same step, before Destroy takes the tank away.
+        tank.GetComponent<NavTank1>().takeDamage(1);
         Assert.Equal(1, ScoreManager.defeatedEnemy);
+        Assert.Equal(played + 1, EffekseerSystem.Played.Count);
         Assert.DoesNotContain(tank, Play.Player.EnemyList);
         Assert.Equal("bakuhatsu", EffekseerSystem.Played.Last().asset);
         Assert.Equal(where, EffekseerSystem.Played.Last().position);
